@@ -160,6 +160,7 @@ namespace PhotoBackup_Recovery
 
       foreach (GlacialComponents.Controls.GlacialTreeList.GTLTreeNode node in LogicalDiskTreeNode.GetLogicalDiskTreeNodes(disksInfo))
       {
+        node.Checked = prevStateOfCheckboxes.TryGetValue(node.Text, out bool wasChecked) && wasChecked;
         node.ChangedEvent += CheckedNodeHandler;
         treeListVolumes.Nodes.Add(node);
       }

@@ -1,0 +1,8 @@
+namespace StickTools
+{
+  public enum InterfaceType
+  {
+    Unknown,
+    USB
+  }
+}

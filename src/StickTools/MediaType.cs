@@ -1,0 +1,9 @@
+namespace StickTools
+{
+  public enum MediaType
+  {
+    Unknown,
+    Removable,
+    Fixed
+  }
+}
