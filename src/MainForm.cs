@@ -18,7 +18,7 @@ namespace PhotoBackup_Recovery
     private static readonly ILog logger = log4net.LogManager.GetLogger(typeof(MainForm));
 
     public delegate void ActionsDelegate();
-    public delegate void ActionsSetTestDelegate(String text);
+    public delegate void ActionsSetTextDelegate(String text);
     private delegate void SetOutputTextDelegate(string text);
     public delegate DialogResult ShowMessageDelegate(IWin32Window parentWindow, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon);
 
@@ -231,7 +231,7 @@ namespace PhotoBackup_Recovery
       {
         string more = "Could not dismount drive " + logicalDiskLetter;
         logger.Fatal(more);
-        Invoke(new ActionsSetTestDelegate(SetOutputText), more);
+        Invoke(new ActionsSetTextDelegate(SetOutputText), more);
       }
 
       int returnCode = -1;
@@ -243,7 +243,7 @@ namespace PhotoBackup_Recovery
 
       for (int i = 0; i < 10; ++i)
       {
-        Invoke(new ActionsSetTestDelegate(SetOutputText), String.Format(@"Attempt {0} of {1} to format drive {2}..",
+        Invoke(new ActionsSetTextDelegate(SetOutputText), String.Format(@"Attempt {0} of {1} to format drive {2}..",
                                                                         i + 1,
                                                                         10,
                                                                         logicalDiskLetter));
@@ -264,7 +264,7 @@ namespace PhotoBackup_Recovery
 
       string finishstr = String.Format("Drive {0} successfully formatted.", logicalDiskLetter);
       logger.Info(finishstr);
-      Invoke(new ActionsSetTestDelegate(SetOutputText), finishstr);
+      Invoke(new ActionsSetTextDelegate(SetOutputText), finishstr);
     }
 
     private void formatProcess_OutputDataReceived(object sender, DataReceivedEventArgs e)
@@ -296,7 +296,7 @@ namespace PhotoBackup_Recovery
           PhysicalDiskInfo diskInfo = node.PhysicalDiskInfo;
           const string publicDomainCloneFilename = "PhotoBackupRecovery.zip";
 
-          Invoke(new ActionsSetTestDelegate(SetOutputText), line + "Reading data from recovery section. Please wait..");
+          Invoke(new ActionsSetTextDelegate(SetOutputText), line + "Reading data from recovery section. Please wait..");
           logger.InfoFormat("Started recovering disk {0}..", diskInfo.Name);
 
           RecoverBinaries(diskInfo, publicDomainCloneFilename);
@@ -307,7 +307,7 @@ namespace PhotoBackup_Recovery
 
           FormatDrive(diskInfo, photoBackupVolumeLetter);
 
-          Invoke(new ActionsSetTestDelegate(SetOutputText), line + "Extracting archive to the drive..");
+          Invoke(new ActionsSetTextDelegate(SetOutputText), line + "Extracting archive to the drive..");
 
           ExtractRecoveredBinaries(publicDomainCloneFilename, photoBackupVolumeLetter + ":");
 
@@ -316,7 +316,7 @@ namespace PhotoBackup_Recovery
           string finishMsg = "Recovering drive " + node.Caption + " finished.";
           logger.Info(finishMsg);
 
-          Invoke(new ActionsSetTestDelegate(SetOutputText), line + finishMsg);
+          Invoke(new ActionsSetTextDelegate(SetOutputText), line + finishMsg);
         }
       }
       catch (IndexOutOfRangeException e)
@@ -496,11 +496,11 @@ namespace PhotoBackup_Recovery
     {
       logger.Info("Started formatting Photo backup visible partition..");
 
-      Invoke(new ActionsSetTestDelegate(SetOutputText), line + "Starting format partition..");
+      Invoke(new ActionsSetTextDelegate(SetOutputText), line + "Starting format partition..");
 
       String formatting_message = String.Format(@"Formatting Volume {0} to FAT32", photoBackupVolumeLetter);
       logger.Info(formatting_message);
-      Invoke(new ActionsSetTestDelegate(SetOutputText), line + formatting_message);
+      Invoke(new ActionsSetTextDelegate(SetOutputText), line + formatting_message);
       RunFat32Format(string.Format(@"{0}:", photoBackupVolumeLetter));
 
       logger.InfoFormat("Formatted drive. Setting volume {0} label to {1}",
