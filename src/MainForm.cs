@@ -294,12 +294,12 @@ namespace PhotoBackup_Recovery
           inProcess = true;
 
           PhysicalDiskInfo diskInfo = node.PhysicalDiskInfo;
-          const string publicDomainCloneFilename = "PhotoBackupRecovery.zip";
+          const string recoveryArchiveFilename = "PhotoBackupRecovery.zip";
 
           Invoke(new ActionsSetTextDelegate(SetOutputText), line + "Reading data from recovery section. Please wait..");
           logger.InfoFormat("Started recovering disk {0}..", diskInfo.Name);
 
-          RecoverBinaries(diskInfo, publicDomainCloneFilename);
+          RecoverBinaries(diskInfo, recoveryArchiveFilename);
 
           char photoBackupVolumeLetter = PhysicalDiskInfo.GetAllVolumesRelatedToPhysicalDisk(diskInfo.Index)[0];
 
@@ -309,9 +309,9 @@ namespace PhotoBackup_Recovery
 
           Invoke(new ActionsSetTextDelegate(SetOutputText), line + "Extracting archive to the drive..");
 
-          ExtractRecoveredBinaries(publicDomainCloneFilename, photoBackupVolumeLetter + ":");
+          ExtractRecoveredBinaries(recoveryArchiveFilename, photoBackupVolumeLetter + ":");
 
-          File.Delete(publicDomainCloneFilename);
+          File.Delete(recoveryArchiveFilename);
 
           string finishMsg = "Recovering drive " + node.Caption + " finished.";
           logger.Info(finishMsg);
