@@ -358,13 +358,13 @@ namespace PhotoBackup_Recovery
         }
 
         var messageBoxIcon = isRecoverySucceed ? MessageBoxIcon.Information : MessageBoxIcon.Error;
-        String PageBackupInstallerCaption = isRecoverySucceed ? "Information" : "Error";
-        String PageBackupInstallerMsg = String.Format(@"Recovery failed: {0}", errorString);
-        String msg = String.Format(@"{0}", isRecoverySucceed ? "The recovery has finished." : PageBackupInstallerMsg);
+        String caption = isRecoverySucceed ? "Information" : "Error";
+        String failureMsg = String.Format(@"Recovery failed: {0}", errorString);
+        String msg = isRecoverySucceed ? "The recovery has finished." : failureMsg;
 
         Invoke(new ShowMessageDelegate(MessageBox.Show), new object[] { this, // parentWindow
                                                                          msg, // text
-                                                                         PageBackupInstallerCaption, // caption
+                                                                         caption, // caption
                                                                          MessageBoxButtons.OK, // buttons
                                                                          messageBoxIcon }); // icon
         logger.Info(msg);
