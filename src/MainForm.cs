@@ -235,7 +235,7 @@ namespace PhotoBackup_Recovery
       }
 
       int returnCode = -1;
-      var fp = new StickTools.ProcessRunnerSync(
+      var fp = new ProcessRunnerSync(
           "fat32format.exe",
           logicalDiskLetter,
           new string[] { "y" },
@@ -475,7 +475,7 @@ namespace PhotoBackup_Recovery
       {
         string error = $"7zip decompressing failed. Return code: {returnCode}";
         logger.Error(error);
-        throw new Exception($"{error}");
+        throw new Exception(error);
       }
 
       logger.Info("Recovery binaries extracted");
