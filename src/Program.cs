@@ -8,7 +8,7 @@ namespace PhotoBackup_Recovery
 {
   static class Program
   {
-    static Mutex namedTestMutex;
+    static Mutex singleInstanceMutex;
     private static ILog logger;
 
     /// <summary>
@@ -22,8 +22,8 @@ namespace PhotoBackup_Recovery
 
       bool created;
       var singleInstanceString = "TestSingleInstanceMutext" + typeof(Program).Assembly.GetName();
-      namedTestMutex = new Mutex(true, singleInstanceString, out created);
-      if (!namedTestMutex.WaitOne(0, true))
+      singleInstanceMutex = new Mutex(true, singleInstanceString, out created);
+      if (!singleInstanceMutex.WaitOne(0, true))
       {
         MessageBox.Show("This application can only be started as single instance.",
                         "Information",
