@@ -26,7 +26,7 @@ namespace PhotoBackup_Recovery
       this.buttonRefresh = new System.Windows.Forms.Button();
       this.labelWarning = new System.Windows.Forms.Label();
       this.groupBoxLine = new System.Windows.Forms.GroupBox();
-      this.label1 = new System.Windows.Forms.Label();
+      this.labelOutput = new System.Windows.Forms.Label();
       this.richTextBoxOutput = new System.Windows.Forms.RichTextBox();
       this.btnOpenLogsDir = new System.Windows.Forms.Button();
       this.SuspendLayout();
@@ -122,14 +122,14 @@ namespace PhotoBackup_Recovery
       this.groupBoxLine.TabIndex = 6;
       this.groupBoxLine.TabStop = false;
       //
-      // label1
+      // labelOutput
       //
-      this.label1.AutoSize = true;
-      this.label1.Location = new System.Drawing.Point(12, 259);
-      this.label1.Name = "label1";
-      this.label1.Size = new System.Drawing.Size(42, 13);
-      this.label1.TabIndex = 9;
-      this.label1.Text = "Output:";
+      this.labelOutput.AutoSize = true;
+      this.labelOutput.Location = new System.Drawing.Point(12, 259);
+      this.labelOutput.Name = "labelOutput";
+      this.labelOutput.Size = new System.Drawing.Size(42, 13);
+      this.labelOutput.TabIndex = 9;
+      this.labelOutput.Text = "Output:";
       //
       // richTextBoxOutput
       //
@@ -157,7 +157,7 @@ namespace PhotoBackup_Recovery
       this.ClientSize = new System.Drawing.Size(607, 547);
       this.Controls.Add(this.btnOpenLogsDir);
       this.Controls.Add(this.richTextBoxOutput);
-      this.Controls.Add(this.label1);
+      this.Controls.Add(this.labelOutput);
       this.Controls.Add(this.groupBoxLine);
       this.Controls.Add(this.labelWarning);
       this.Controls.Add(this.buttonRefresh);
@@ -196,7 +196,7 @@ namespace PhotoBackup_Recovery
     private System.Windows.Forms.Button buttonRefresh;
     private System.Windows.Forms.Label labelWarning;
     private System.Windows.Forms.GroupBox groupBoxLine;
-    private System.Windows.Forms.Label label1;
+    private System.Windows.Forms.Label labelOutput;
     private System.Windows.Forms.RichTextBox richTextBoxOutput;
     private System.Windows.Forms.Button btnOpenLogsDir;
   }
