@@ -100,7 +100,7 @@ namespace PhotoBackup_Recovery
 
     #region Custom Methods
 
-    private void DisableInstallButtonIfAllCheckboxesUnchecked()
+    private void DisableRecoveryButtonIfAllCheckboxesUnchecked()
     {
       bool atLeastOneChecked = false;
       foreach (GlacialComponents.Controls.GlacialTreeList.GTLTreeNode node in treeListVolumes.Nodes)
@@ -119,11 +119,11 @@ namespace PhotoBackup_Recovery
     {
       if (this.InvokeRequired)
       {
-        this.Invoke(new MethodInvoker(DisableInstallButtonIfAllCheckboxesUnchecked));
+        this.Invoke(new MethodInvoker(DisableRecoveryButtonIfAllCheckboxesUnchecked));
         return;
       }
 
-      DisableInstallButtonIfAllCheckboxesUnchecked();
+      DisableRecoveryButtonIfAllCheckboxesUnchecked();
     }
 
     private void RefillList()
@@ -165,7 +165,7 @@ namespace PhotoBackup_Recovery
         treeListVolumes.Nodes.Add(node);
       }
 
-      DisableInstallButtonIfAllCheckboxesUnchecked();
+      DisableRecoveryButtonIfAllCheckboxesUnchecked();
     }
 
     #endregion
