@@ -229,9 +229,9 @@ namespace PhotoBackup_Recovery
 
       if (!DriveUtils.DismountDrive(logicalDiskLetter[0]))
       {
-        string more = "Could not dismount drive " + logicalDiskLetter;
-        logger.Fatal(more);
-        Invoke(new ActionsSetTextDelegate(SetOutputText), more);
+        string dismountError = "Could not dismount drive " + logicalDiskLetter;
+        logger.Fatal(dismountError);
+        Invoke(new ActionsSetTextDelegate(SetOutputText), dismountError);
       }
 
       int returnCode = -1;
